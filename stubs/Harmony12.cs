@@ -8,7 +8,6 @@ namespace Harmony12
     /// <summary>
     /// Marks a patch class; Harmony 2's PatchAll finds it as its own attribute
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, AllowMultiple = true)]
     public class HarmonyPatch : HarmonyLib.HarmonyPatch
     {
         public HarmonyPatch(Type declaringType, string methodName) : base(declaringType, methodName)
