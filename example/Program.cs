@@ -28,6 +28,9 @@ var df = DateFile.instance = new DateFile();
 string Show(int actorId, params int[] keys) =>
     string.Join(", ", keys.Select(key => key + "=" + (df.actorsDate[actorId].TryGetValue(key, out var v) ? v : "-")));
 
+void ShowHeir() =>
+    Console.WriteLine("heir: " + Show(10002, 101, 995, 996, 15, 16, 17, 551, 651) + ", 801: " + string.Join(",", df.actorLife[10002][801]));
+
 Console.WriteLine("== main menu");
 var menu = new MainMenu();
 menu.CloseStartMask();
@@ -56,9 +59,9 @@ Console.WriteLine("10001 keeps: " + string.Join(",", df.actorsDate[10001].Keys))
 df.actorsDate[10002] = new[] { 101, 995, 996, 15, 16, 17, 551, 651 }.ToDictionary(key => key, key => "1");
 df.actorLife[10002] = new Dictionary<int, List<int>> { [801] = new List<int> { 20001 } };
 df.mianActorId = 10002;
-Console.WriteLine("heir: " + Show(10002, 101, 995, 996, 15, 16, 17, 551, 651) + ", 801: " + string.Join(",", df.actorLife[10002][801]));
+ShowHeir();
 
 Console.WriteLine("== obituary of 10001");
 new ActorScore().ShowActorScoreWindow(10001);
-Console.WriteLine("heir: " + Show(10002, 101, 995, 996, 15, 16, 17, 551, 651) + ", 801: " + string.Join(",", df.actorLife[10002][801]));
+ShowHeir();
 Console.WriteLine("10001 dead: " + df.deadActors.Contains(10001) + ", 20001 dead: " + df.deadActors.Contains(20001));
