@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -182,9 +179,8 @@ namespace WheelOfLife
             {
                 if (DateFile.instance.actorsDate.TryGetValue(actorId, out var feature))
                 {
-                    var lvnum = 2;
-                    feature[551] = lvnum.ToString(); //爆裂
-                    feature[651] = lvnum.ToString(); //奇诡
+                    feature[551] = "2"; //爆裂
+                    feature[651] = "2"; //奇诡
                 }
             }
 
@@ -249,7 +245,7 @@ namespace WheelOfLife
             Harmony12.HarmonyInstance.Create(modEntry.Info.Id).PatchAll(Assembly.GetExecutingAssembly());
             settings = UnityModManagerNet.UnityModManager.ModSettings.Load<Settings>(modEntry);
             logger = modEntry.Logger;
-            MassageWindow_DoEvent = typeof(MassageWindow).GetMethod("DoEvent", (BindingFlags.NonPublic | BindingFlags.Instance));
+            MassageWindow_DoEvent = typeof(MassageWindow).GetMethod("DoEvent", BindingFlags.NonPublic | BindingFlags.Instance);
             modEntry.OnToggle = OnToggle;
             modEntry.OnGUI = OnGUI;
             modEntry.OnSaveGUI = OnSaveGUI;
