@@ -212,17 +212,17 @@ namespace WheelOfLife
                     {
                         ability[betterAbDates[i]] = UnityEngine.Random.Range(rnum, 101).ToString();
                     }
-                    for (var i2 = 61; i2 <= 66; i2 += 1)
+                    for (var i = 61; i <= 66; i++)
                     {
-                        if (int.Parse(ability[i2]) < 51)
-                            ability[i2] = UnityEngine.Random.Range(50, rnum).ToString();
+                        if (int.Parse(ability[i]) < 51)
+                            ability[i] = UnityEngine.Random.Range(50, rnum).ToString();
                     }
-                    for (var j = 501; j <= 516; j += 1)
+                    for (var j = 501; j <= 516; j++)
                     {
                         if (int.Parse(ability[j]) < 51)
                             ability[j] = UnityEngine.Random.Range(50, rnum).ToString();
                     }
-                    for (var k = 601; k <= 614; k += 1)
+                    for (var k = 601; k <= 614; k++)
                     {
                         if (int.Parse(ability[k]) < 51)
                             ability[k] = UnityEngine.Random.Range(50, rnum).ToString();
