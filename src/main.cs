@@ -177,10 +177,10 @@ namespace WheelOfLife
 
             private static void ProcessingDevelopmentDate(int actorId)
             {
-                if (DateFile.instance.actorsDate.TryGetValue(actorId, out var feature))
+                if (DateFile.instance.actorsDate.TryGetValue(actorId, out var development))
                 {
-                    feature[551] = "2"; //爆裂
-                    feature[651] = "2"; //奇诡
+                    development[551] = "2"; //爆裂
+                    development[651] = "2"; //奇诡
                 }
             }
 
