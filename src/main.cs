@@ -283,7 +283,7 @@ namespace WheelOfLife
                     GUILayout.BeginHorizontal();
                     settings.lockTime = GUILayout.Toggle(settings.lockTime, "时间停止");
                     settings.lockAgeTime = GUILayout.Toggle(settings.lockAgeTime, "老骥伏枥");
-                    GUILayout.EndVertical();
+                    GUILayout.EndHorizontal();
                     GUILayout.Label("\r六道轮回具体设定");
                     settings.WheelOfLife = GUILayout.Toggle(settings.WheelOfLife, "六道轮回");
                     GUILayout.BeginHorizontal();
@@ -292,7 +292,7 @@ namespace WheelOfLife
                     settings.SameTaiwu_balance = GUILayout.Toggle(settings.SameTaiwu_balance, "资质均衡不变");
                     settings.SameTaiwu_stand = GUILayout.Toggle(settings.SameTaiwu_stand, "立场不变");
                     settings.SameTaiwu_trait = GUILayout.Toggle(settings.SameTaiwu_trait, "特性不变");
-                    GUILayout.EndVertical();
+                    GUILayout.EndHorizontal();
                 }
                 GUILayout.EndVertical();
             }
