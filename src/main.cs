@@ -315,8 +315,8 @@ namespace WheelOfLife
 
             Dictionary<int, string> new_actor, old_actor;
             
-            if (DateFile.instance.actorsDate.TryGetValue(new_MianActorID, out new_actor) &&
-                DateFile.instance.actorsDate.TryGetValue(Old_actorId, out old_actor))
+            if (df.actorsDate.TryGetValue(new_MianActorID, out new_actor) &&
+                df.actorsDate.TryGetValue(Old_actorId, out old_actor))
             {
                 if (Main.settings.SameTaiwu_trait) //特性
                     new_actor[101] = old_actor[101];
@@ -343,19 +343,18 @@ namespace WheelOfLife
                     {
                         foreach (var actorId in df.actorLife[new_MianActorID][801])
                         {
-                            if (!DateFile.instance.deadActors.Contains(actorId))
-                                DateFile.instance.deadActors.Add(actorId); //Dead!
+                            if (!df.deadActors.Contains(actorId))
+                                df.deadActors.Add(actorId); //Dead!
                         }
                         df.actorLife[new_MianActorID].Remove(801); //Obliviate #1
                     }
-                    var list = new List<int>(DateFile.instance.GetLifeDateList(Old_actorId, 801, false));
+                    var list = new List<int>(df.GetLifeDateList(Old_actorId, 801, false));
                     list.Add(Old_actorId);
                     df.actorLife[new_MianActorID].Add(801, list); //Obliviate #2
                     df.deadActors.Remove(Old_actorId); //Cleanup zone
                 }
             }
-            DateFile.instance.actorsFeatureCache.Remove(new_MianActorID);
-            return;
+            df.actorsFeatureCache.Remove(new_MianActorID);
         }
     }
 }
